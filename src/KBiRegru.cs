@@ -62,8 +62,9 @@ namespace KBiRegruBD
         #region IAppServer members
 
         /// <summary>
-        /// Communication and timeout errors get one reconnect and one retry. An exception raised by
-        /// the retry leaves the method without being wrapped as a COMException.
+        /// Communication errors get one reconnect and one retry. A timeout gets the reconnect but no
+        /// retry, since the updates may already have been applied. An exception raised by the retry
+        /// leaves the method without being wrapped as a COMException.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -92,15 +93,10 @@ namespace KBiRegruBD
               }
               return res;
           }
-          catch (TimeoutException)
+          catch (TimeoutException ex)
           {
             InicializaServer();
-            object res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-            if (res == null)
-            {
-                return System.DBNull.Value;
-            }
-            return res;
+            throw new COMException(ex.GetType().FullName + Message);
           }
           catch(Exception ex)
           {
@@ -520,8 +516,8 @@ namespace KBiRegruBD
             }
         }
         /// <summary>
-        /// One reconnect and one retry after a communication or timeout error; the statement could
-        /// run twice if the first attempt reached the server.
+        /// One reconnect and one retry after a communication error. A timeout gets the reconnect but
+        /// no retry, since the statement may already have run on the server.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -551,14 +547,10 @@ namespace KBiRegruBD
                 return res;
 
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                object[] Param = (object[])pDataIN;
-                object[] DataOUT;
-                int res = com.EjecutarSQL(Param, out DataOUT, out pStError);
-                pDataOUT = DataOUT;
-                return res;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -566,8 +558,8 @@ namespace KBiRegruBD
             }
         }
         /// <summary>
-        /// Must be called before any other member. Each call replaces the channel without closing
-        /// the previous one, and the values are kept for reconnecting.
+        /// Must be called before any other member. Each call replaces the channel and aborts the
+        /// previous one, and the values are kept for reconnecting.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
@@ -575,6 +567,10 @@ namespace KBiRegruBD
             g_valueB = valueB;
 
             ServiceWrapper<KBiRegruBD.ServiceReference.IKBiRegruWCF> serviceWrapper = new ServiceWrapper<KBiRegruBD.ServiceReference.IKBiRegruWCF>(valueA, valueB);
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = serviceWrapper.Channel;   
         }
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -158,11 +158,18 @@ namespace KBiRegruBD.Tests
             RestartServer();
             Assert.Equal("y", kbi.AS_GetRecords("again", -1, out count, 0, null, ref prms, ref owner));
 
+            // A statement or an update may have run before the timeout: the session comes back,
+            // but neither is sent again.
             RestartServer();
             object rows;
             string error;
+            Assert.Contains("inactividad", Assert.Throws<COMException>(() => kbi.EjecutarSQL(new object[] { "select 2" }, out rows, out error)).Message);
             Assert.Equal(0, kbi.EjecutarSQL(new object[] { "select 2" }, out rows, out error));
             Assert.Equal("select 2", ((object[])rows)[1]);
+
+            RestartServer();
+            Assert.Contains("inactividad", Assert.Throws<COMException>(() => kbi.AS_ApplyUpdates("again", "z", 0, out count, ref owner)).Message);
+            Assert.Equal("y", kbi.AS_GetRecords("again", -1, out count, 0, null, ref prms, ref owner));
         }
 
         [Fact]
