@@ -30,8 +30,8 @@ namespace KBiRegruBD
         /// </summary>
         private object g_data_out; 
         private String g_Txterror;
-        private String g_valueA;
-        private String g_valueB;
+        private String g_host;
+        private String g_port;
         /// <summary>
         /// Shown to the caller instead of the transport text when a call fails because the session
         /// has ended.
@@ -47,7 +47,7 @@ namespace KBiRegruBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             // A result of 1 is treated as a refused login. ProgramLogin returns 0 on communication
             // or timeout errors, so a failed reconnect gets through here and the retried call
@@ -358,24 +358,24 @@ namespace KBiRegruBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] zat;
+            object[] p_Parametros;
             // DBNull is sent as a one-element array holding an empty string, since the service
             // needs an array.
             if (pDataIN is System.DBNull)
             {
-                zat = new object[1];
-                zat[0] = "";
+                p_Parametros = new object[1];
+                p_Parametros[0] = "";
             }
             else
             {
-                zat = (object[])pDataIN;
+                p_Parametros = (object[])pDataIN;
             }
             try
             {
-                object[] res;
-                int x = com.Generic(zat, out res);
-                pDataOUT = res;
-                return x;
+                object[] DataOUT;
+                int res = com.Generic(p_Parametros, out DataOUT);
+                pDataOUT = DataOUT;
+                return res;
             }
             catch (FaultException ex)
             {
@@ -563,8 +563,8 @@ namespace KBiRegruBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
 
             ServiceWrapper<KBiRegruBD.ServiceReference.IKBiRegruWCF> serviceWrapper = new ServiceWrapper<KBiRegruBD.ServiceReference.IKBiRegruWCF>(valueA, valueB);
             if (com != null)
