@@ -1,5 +1,4 @@
 using System;
-using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KBiRegruBD.ServiceReference;
@@ -14,7 +13,7 @@ namespace KBiRegruBD
     /// </summary>
     [ProgId("KBiRegruBD.KBiRegru"), ComVisible(true), ClassInterface(ClassInterfaceType.AutoDual)]
     [Guid("FF8DA6B4-B01E-4EA9-8B77-C6457EF3F8EE")]
-    public class KBiRegru : KBiRegruBD.IKBiRegru, Midas.IAppServer, IDisposable
+    public class KBiRegru : IKBiRegru, Midas.IAppServer, IDisposable
     {
         /// <summary>
         /// Stays null until Set_Appserver runs; any call made before then throws
@@ -23,11 +22,11 @@ namespace KBiRegruBD
         IKBiRegruWCF com;
 
         //Variables globales para poder reconectar al server
-        private object g_data_in;  
         /// <summary>
         /// Holds the last login input so InicializaServer can log in again with the same parameters
         /// after a dropped connection.
         /// </summary>
+        private object g_data_in;  
         private object g_data_out; 
         private String g_Txterror;
         private String g_host;
@@ -566,7 +565,7 @@ namespace KBiRegruBD
             g_host = valueA;
             g_port = valueB;
 
-            ServiceWrapper<KBiRegruBD.ServiceReference.IKBiRegruWCF> serviceWrapper = new ServiceWrapper<KBiRegruBD.ServiceReference.IKBiRegruWCF>(valueA, valueB);
+            ServiceWrapper<IKBiRegruWCF> serviceWrapper = new ServiceWrapper<IKBiRegruWCF>(valueA, valueB);
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
