@@ -119,7 +119,7 @@ namespace KBiRegruBD
                 Params = "";
             }  
             object[] p;
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 p = (object[])Params;
             }
@@ -324,10 +324,8 @@ namespace KBiRegruBD
             try
             {
                 g_data_in = p_data_in;
-                object[] p_Parametros = new object[6];
-                // p_data_in must be an object[]; the six-element array created just above is
-                // replaced by the cast.
-                p_Parametros = (object[])p_data_in;
+                // p_data_in must be an object[].
+                object[] p_Parametros = (object[])p_data_in;
                 object[] pDataOUT;
                 int res = com.ProgramLogin(p_Parametros, out pDataOUT, out p_txtError);
                 p_data_out= pDataOUT;
@@ -470,8 +468,7 @@ namespace KBiRegruBD
             try
             {
                 object[] Param = (object[])pDataIN;
-                int i_return = com.GenerarRMT(Param);
-                return i_return;
+                return com.GenerarRMT(Param);
             }
             catch (FaultException ex)
             {
